@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Text;
+
+namespace SteamQuery
+{
+    public struct Player
+    {
+        public int Index { get; set; }
+        public string Name { get; set; }
+        public int Kills { get; set; }
+        public float Time { get; set; }
+    }
+
+    /// <summary>
+    /// A reply without 'D' at offset 4 leaves Players empty instead of throwing.
+    /// </summary>
+    public class ServerPlayers
+    {
+        public List<Player> Players = new List<Player>();
+
+        public ServerPlayers(byte[] buf)
+        {
+            var i = 4;
+            if (buf[i++] != 'D')
+            {
+                return;
+            }
+
+            // The count is a single byte, so at most 255 players are read.
+            var pCount = buf[i++];
+
+            for (var j = 0; j < pCount; j++)
+            {
+                var d = new Player { Index = buf[i++] };
+
+                var sb = new StringBuilder();
+                while (buf[i] != 0x00)
+                    sb.Append((char)buf[i++]);
+
+                i++;
+                d.Name = sb.ToString();
+
+                // Kills is built little-endian from four bytes. For example, 0x05 0x01 0x00 0x00
+                // gives 261.
+                d.Kills = (buf[i] & 0xFF);
+                d.Kills = d.Kills | ((buf[i + 1] & 0xFF) << 8);
+                d.Kills = d.Kills | ((buf[i + 2] & 0xFF) << 16);
+                d.Kills = d.Kills | ((buf[i + 3] & 0xFF) << 24);
+
+                i += 5;
+                d.Time = (buf[i] & 0xFF) | ((buf[i + 1] & 0xFF) << 8);
+
+                i += 3;
+
+                Players.Add(d);
+            }
+        }
+    }
+}
