@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using System.Windows.Input;
 using LauncherCommon.Control;
-using LauncherCommon.Core.Settings;
+using static LauncherCommon.Core.Settings;
 using LauncherCommon.ComponentModel;
 using LauncherCommon.Input;
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -47,10 +48,10 @@ namespace SteamQuery
                 d.Kills = d.Kills | ((buf[i + 2] & 0xFF) << 16);
                 d.Kills = d.Kills | ((buf[i + 3] & 0xFF) << 24);
 
-                i += 5;
-                d.Time = (buf[i] & 0xFF) | ((buf[i + 1] & 0xFF) << 8);
+                i += 4;
+                d.Time = BitConverter.ToSingle(buf, i);
 
-                i += 3;
+                i += 4;
 
                 Players.Add(d);
             }

@@ -18,7 +18,7 @@ using LauncherCommon.Util;
 using LauncherCommon.Window;
 using LauncherLog;
 using LauncherLog.Handlers;
-using LauncherLog.Logger;
+using static LauncherLog.Logger;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 

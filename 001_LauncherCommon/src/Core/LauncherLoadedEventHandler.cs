@@ -1,0 +1,4 @@
+namespace LauncherCommon.Core
+{
+	public delegate void LauncherLoadedEventHandler();
+}

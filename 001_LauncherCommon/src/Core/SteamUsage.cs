@@ -1,0 +1,9 @@
+namespace LauncherCommon.Core
+{
+	public enum SteamUsage
+	{
+		NoSteam,
+		Optional,
+		Required
+	}
+}

@@ -1,0 +1,8 @@
+namespace LauncherCommon.JSON
+{
+    public enum CheckStatus
+    {
+        Ok,
+        Error
+    }
+}

@@ -1,0 +1,7 @@
+namespace LauncherLog.Handlers
+{
+    public interface ILoggerHandler
+    {
+        void Publish(string line);
+    }
+}
