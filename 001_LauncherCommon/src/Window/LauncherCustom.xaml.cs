@@ -17,6 +17,7 @@ namespace LauncherCommon.Window
             InitializeComponent();
             Loaded += (sender, args) => Settings.Loaded();
             DataContext = Root.Instance;
+            Root.Instance.ServerInfoFlyout = ServerInfo;
             // Awesomium
             NewsView.ShowCreatedWebView += (sender, e) => 
             {

@@ -1,8 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using LauncherCommon.Core;
+using LauncherCommon.JSON;
+using LauncherCommon.Launch;
 using MahApps.Metro.Controls.Dialogs;
 
 namespace LauncherCommon.Window
@@ -17,6 +20,7 @@ namespace LauncherCommon.Window
             InitializeComponent();
             Loaded += (sender, args) => Settings.Loaded();
             DataContext = Root.Instance;
+            Root.Instance.ServerInfoFlyout = ServerInfo;
         }
 
         /// <summary>
@@ -34,6 +38,46 @@ namespace LauncherCommon.Window
             // it is.
             if (result == MessageDialogResult.Affirmative)
                 Process.Start(Settings.LauncherSettings.DonateUri.ToString());
+        }
+    
+        private static T Item<T>(object sender)
+        {
+            return (T)((FrameworkElement)sender).DataContext;
+        }
+
+        private void Join_Click(object sender, RoutedEventArgs e)
+        {
+            Item<Server>(sender).Join();
+        }
+
+        private void Info_Click(object sender, RoutedEventArgs e)
+        {
+            Root.Instance.ServerInfoFlyout.Show(Item<Server>(sender));
+        }
+
+        private void Players_Click(object sender, RoutedEventArgs e)
+        {
+            Players.Show(Item<Server>(sender));
+        }
+
+        private void Favourite_Click(object sender, RoutedEventArgs e)
+        {
+            Item<Server>(sender).ToggleFavourite();
+        }
+
+        private void Website_Click(object sender, RoutedEventArgs e)
+        {
+            Process.Start(Item<Mod>(sender).Website.ToString());
+        }
+
+        private void PlayArma2_Click(object sender, RoutedEventArgs e)
+        {
+            Arma2.Run(Data.InstalledMods.ToArray());
+        }
+
+        private void PlayArma3_Click(object sender, RoutedEventArgs e)
+        {
+            Arma3.Run(Data.InstalledMods.ToArray());
         }
     }
 }

@@ -1,0 +1,10 @@
+namespace LauncherCommon.Control
+{
+    public partial class LauncherBar
+    {
+        public LauncherBar()
+        {
+            InitializeComponent();
+        }
+    }
+}
