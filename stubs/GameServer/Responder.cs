@@ -114,7 +114,7 @@ namespace GameServer
                 writer.Write((byte)(_values.Password ? 1 : 0));
                 writer.Write((byte)0);
                 WriteString(writer, _values.Version);
-                // Extra data: the game port, the Steam id, the keywords and the 64-bit game id.
+                // Extra data: the port it answers on, the Steam id, the keywords and the 64-bit game id.
                 writer.Write((byte)(0x80 | 0x10 | 0x20 | 0x01));
                 writer.Write((short)((IPEndPoint)_socket.Client.LocalEndPoint).Port);
                 writer.Write(90000000000000000UL);
