@@ -15,7 +15,7 @@ namespace Launcher
         {
             var application = new Application();
             Settings.Load(new AppLauncherSettings());
-            System.Windows.Window window = Settings.IsCustomLauncher ? (System.Windows.Window)new LauncherCustom() : new LauncherMain();
+            Window window = Settings.IsCustomLauncher ? (Window)new LauncherCustom() : new LauncherMain();
             // The loading window came first, so the launcher's window is named the main one here.
             application.MainWindow = window;
             application.Run(window);

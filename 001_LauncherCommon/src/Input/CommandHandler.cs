@@ -20,11 +20,9 @@ namespace LauncherCommon.Input
         /// <summary>
         /// Never raised, since CanExecute never changes.
         /// </summary>
-        public event EventHandler CanExecuteChanged
-        {
-            add { }
-            remove { }
-        }
+#pragma warning disable 67
+        public event EventHandler CanExecuteChanged;
+#pragma warning restore 67
 
         public bool CanExecute(object parameter)
         {

@@ -39,7 +39,7 @@ namespace LauncherCommon.Window
             if (result == MessageDialogResult.Affirmative)
                 Process.Start(Settings.LauncherSettings.DonateUri.ToString());
         }
-    
+
         private static T Item<T>(object sender)
         {
             return (T)((FrameworkElement)sender).DataContext;
