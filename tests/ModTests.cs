@@ -5,6 +5,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using LauncherCommon.Core;
 using LauncherCommon.Downloader;
 using LauncherCommon.JSON;
 using LauncherCommon.Steam;
@@ -58,14 +59,17 @@ namespace Tests
         [Fact]
         public void DownloadCommandFetchesTheModAndMarksItInstalled()
         {
-            var modPath = TestLauncher.Start();
+            var stats = new List<string>();
+            using (var statsServer = new LocalHttpServer((request, body) => { lock (stats) stats.Add(body); return LocalHttpServer.Text(""); }))
             using (var server = FileServer(new List<string>()))
             {
+                var modPath = TestLauncher.Start(launcher: new TestLauncherSettings { StatsUri = new Uri(statsServer.Address + "stats") });
                 var mod = HttpMod(server.Address);
 
                 mod.DownloadCommand.Execute(null);
 
-                WaitFor(() => mod.ModStatus == ModStatus.Installed);
+                WaitFor(() => mod.ModStatus == ModStatus.Installed && stats.Count == 1);
+                Assert.Equal(new[] { "uid=" + Settings.Instance.ClientGuid, "type=moddownload", "value=1" }, stats[0].Split('&'));
                 Assert.Equal("alpha", File.ReadAllText(Path.Combine(modPath, "@TestMod", "addons", "alpha.pbo")));
                 Assert.True(File.Exists(Path.Combine(modPath, "@TestMod", "modhash")));
             }

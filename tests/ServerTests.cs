@@ -83,5 +83,20 @@ namespace Tests
             Assert.DoesNotContain("-mod=", playing.Arguments);
             Assert.Equal(Path.Combine(arma3, "arma3battleye.exe"), playing.Arma3);
         }
+
+        [Fact]
+        public void Arma2ArgumentsLeadTheModsWithTheGameAndPassOnlyTheLinkInDayZMode()
+        {
+            var arma2 = TestLauncher.Start();
+            TestLauncher.Start(launcher: new TestLauncherSettings { Arma2 = true, Arma3 = false }, ini: "[General]\nModPath=" + arma2 + "\n[ARMA]\nARMA2Path=" + arma2 + "\nARMA2Profile=Jo Doe\n");
+
+            var joining = new Arma2Parameters { Connect = "127.0.0.1", Port = 2302, Password = "pw", Mods = new[] { "@a" } };
+            var dayZ = new Arma2Parameters { Connect = "127.0.0.1", Port = 2302, Password = "pw", Mods = new[] { "@DayZ" }, DayZMod = true };
+
+            Assert.StartsWith("0 0 -connect=127.0.0.1 -port=2302 \"-name=Jo Doe\" \"-mod=" + arma2 + ";Expansion;@a\" -password=pw", joining.Arguments);
+            Assert.Equal(33930, joining.SteamAppId);
+            Assert.Equal("-connect=127.0.0.1 -port=2302 \"-name=Jo Doe\"", dayZ.ArgumentsNoBe);
+            Assert.Equal(224580, dayZ.SteamAppId);
+        }
     }
 }

@@ -19,6 +19,7 @@ namespace LauncherCommon.Window
         {
             InitializeComponent();
             Loaded += (sender, args) => Settings.Loaded();
+            Closing += (sender, args) => Settings.Instance.SaveSettings(false);
             DataContext = Root.Instance;
             Root.Instance.ServerInfoFlyout = ServerInfo;
         }
