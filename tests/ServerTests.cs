@@ -78,7 +78,7 @@ namespace Tests
             var joining = new Arma3Parameters { Connect = "127.0.0.1", Port = 2302, Password = "pw", DLCs = new[] { "vn" }, Mods = new[] { "@a" } };
             var playing = new Arma3Parameters();
 
-            Assert.StartsWith("2 1 1 -exe arma3.exe -connect=127.0.0.1 -port=2302 \"-name=Jo Doe\" \"-mod=" + Path.Combine(arma3, "vn") + ";@a\" -password=pw",
+            Assert.StartsWith("2 1 1 -exe arma3.exe -connect=127.0.0.1 -port=2302 \"-name=Jo Doe\" \"-mod=" + Path.Combine(arma3, "vn") + ";@a\" \"-password=pw\"",
                 joining.Arguments);
             Assert.DoesNotContain("-mod=", playing.Arguments);
             Assert.Equal(Path.Combine(arma3, "arma3battleye.exe"), playing.Arma3);
@@ -93,7 +93,7 @@ namespace Tests
             var joining = new Arma2Parameters { Connect = "127.0.0.1", Port = 2302, Password = "pw", Mods = new[] { "@a" } };
             var dayZ = new Arma2Parameters { Connect = "127.0.0.1", Port = 2302, Password = "pw", Mods = new[] { "@DayZ" }, DayZMod = true };
 
-            Assert.StartsWith("0 0 -connect=127.0.0.1 -port=2302 \"-name=Jo Doe\" \"-mod=" + arma2 + ";Expansion;@a\" -password=pw", joining.Arguments);
+            Assert.StartsWith("0 0 -connect=127.0.0.1 -port=2302 \"-name=Jo Doe\" \"-mod=" + arma2 + ";Expansion;@a\" \"-password=pw\"", joining.Arguments);
             Assert.Equal(33930, joining.SteamAppId);
             Assert.Equal("-connect=127.0.0.1 -port=2302 \"-name=Jo Doe\"", dayZ.ArgumentsNoBe);
             Assert.Equal(224580, dayZ.SteamAppId);

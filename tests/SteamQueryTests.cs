@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Net;
+using System.Text;
 using GameServer;
 using SteamQuery;
 using Xunit;
@@ -56,6 +57,23 @@ namespace Tests
                 Assert.Equal(new[] { 261, 3 }, players.Select(p => p.Kills));
                 Assert.Equal(new[] { 95.5f, 600f }, players.Select(p => p.Time));
             }
+        }
+
+        [Fact]
+        public void KeywordsFollowOnlyTheExtraFieldsTheFlagsName()
+        {
+            // Port, SourceTV port and name, then the keywords; no Steam id.
+            var reply = new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, (byte)'I', 0x11 }
+                .Concat(Encoding.ASCII.GetBytes("S\0M\0arma3\0Arma 3\0"))
+                .Concat(new byte[] { 0x12, 0xA3, 1, 40, 0, (byte)'d', (byte)'w', 0, 0 })
+                .Concat(Encoding.ASCII.GetBytes("2.18\0"))
+                .Concat(new byte[] { 0x80 | 0x40 | 0x20, 0x0F, 0x09, 0x10, 0x09 })
+                .Concat(Encoding.ASCII.GetBytes("TV\0bt,lt\0\0\0\0"));
+
+            var info = new ServerInfo(reply.ToArray());
+
+            Assert.Equal(new[] { "bt", "lt" }, info.Tags);
+            Assert.True(info.Locked);
         }
 
         [Fact]

@@ -195,26 +195,26 @@ namespace SteamQuery
             i++;
             Version = sb5.ToString();
 
-            //Extended data flag
-            i++;
+            //Extended data flag, each set bit adds its field in this order
+            var edf = buf[i++];
 
-            BitConverter.ToInt16(buf, i);
-            i++;//start of port
-            i++;//end of port
-            i++;//start of IP
-            i++;//end of ip
-            i++;// steamid?
+            if ((edf & 0x80) != 0)
+                i += 2;//port
+            if ((edf & 0x10) != 0)
+                i += 8;// steamid
 
-            i++;//start of tv port
-            i++;//end of tv port
-            i++;//start of tvname
-            i++;//end of tvname
+            if ((edf & 0x40) != 0)
+            {
+                i += 2;//tv port
+                while (buf[i] != 0x00)
+                    i++;//tvname
+                i++;
+            }
 
-            // The keywords are taken to start eleven bytes after the version string's terminator.
-            i++;//start keywords
+            //keywords, only there when their flag is set
             var sb6 = new StringBuilder();
             // There is no i++ after this loop because nothing else is read.
-            while (buf[i] != 0x00)
+            while ((edf & 0x20) != 0 && buf[i] != 0x00)
                 sb6.Append((char) buf[i++]);
 
             // Trailing commas are trimmed, so "a,b," gives ["a","b"]. An empty keyword string

@@ -207,13 +207,16 @@ namespace LauncherCommon.Core
 			string registryheader = LauncherSettings.CustomProtocol;
 			RegistryKey customCustomProtocol = Registry.ClassesRoot.OpenSubKey(registryheader);
 
-			// An existing registration is kept only if its command is exactly this executable plus
-			// " %1"; a different path (for example after moving the launcher) causes it to be
-			// rewritten.
+			// An existing registration is kept only if its command is exactly this executable,
+			// quoted, plus " \"%1\""; a different path (for example after moving the launcher)
+			// causes it to be rewritten.
 			if(customCustomProtocol != null)
 			{
-				string cpApp = customCustomProtocol.OpenSubKey("Shell")?.OpenSubKey("Open")?.OpenSubKey("Command")?.GetValue("").ToString();
-				if(cpApp != appPath + " %1")
+				string cpApp;
+				using(customCustomProtocol)
+				using(RegistryKey command = customCustomProtocol.OpenSubKey(@"Shell\Open\Command"))
+					cpApp = command?.GetValue("").ToString();
+				if(cpApp != "\"" + appPath + "\" \"%1\"")
 				{
 					customCustomProtocol = null;
 					Logger.Log<Settings>("Removing registry, appPath doesnt match: " + appPath + ", " + cpApp);
@@ -228,15 +231,17 @@ namespace LauncherCommon.Core
 				return;
 			customrp.SetValue(string.Empty, "URL: Launcher Protcol");
 			customrp.SetValue("URL Protocol", string.Empty);
-			// The icon value is only the file name, not the full path.
-			customrp.CreateSubKey("DefaultIcon")?.SetValue("", Path.GetFileName(appPath));
+			using(RegistryKey icon = customrp.CreateSubKey("DefaultIcon"))
+				icon?.SetValue("", appPath);
 
-			RegistryKey subkey = customrp.CreateSubKey("Shell")?.CreateSubKey("Open")?.CreateSubKey("Command");
+			RegistryKey subkey = customrp.CreateSubKey(@"Shell\Open\Command");
+			customrp.Close();
 			if(subkey == null)
 				return;
-			// The " %1" suffix must match the comparison above, or the key would be rewritten on
+			// The quoted form must match the comparison above, or the key would be rewritten on
 			// every start.
-			subkey.SetValue("", appPath + " %1");
+			using(subkey)
+				subkey.SetValue("", "\"" + appPath + "\" \"%1\"");
 
 			Logger.Log<Settings>("Writing to registry: " + appPath);
 		}
@@ -710,12 +715,11 @@ namespace LauncherCommon.Core
 
 			try
 			{
-				ClientGuid = _iniFile.GetSetting("General", "GUID", "");
+				ClientGuid = _iniFile.GetSetting("General", "GUID", Guid.NewGuid().ToString());
 			}
 			catch
 			{
-				// A fresh GUID is generated only when reading throws; a missing key leaves an
-				// empty string.
+				// A missing key gets a fresh GUID through the default above, as does a failed read.
 				ClientGuid = Guid.NewGuid().ToString();
 			}
 
@@ -832,7 +836,7 @@ namespace LauncherCommon.Core
 				RegistryKey arma2 = Registry.LocalMachine.OpenSubKey(_regkeys["arma2"][GetBitness()]);
 				if (arma2 != null)
 				{
-					return arma2.GetValue("MAIN").ToString();
+					using (arma2) return arma2.GetValue("MAIN").ToString();
 				}
 				// Thrown so a missing key goes through the same logging and message path as a
 				// failed read.
@@ -855,7 +859,7 @@ namespace LauncherCommon.Core
 				RegistryKey arma2oa = Registry.LocalMachine.OpenSubKey(_regkeys["arma2oa"][GetBitness()]);
 				if (arma2oa != null)
 				{
-					return arma2oa.GetValue("MAIN").ToString();
+					using (arma2oa) return arma2oa.GetValue("MAIN").ToString();
 				}
 				throw new Exception();
 			}
@@ -892,7 +896,7 @@ namespace LauncherCommon.Core
 				RegistryKey arma3 = Registry.LocalMachine.OpenSubKey(_regkeys["arma3"][GetBitness()]);
 				if (arma3 != null)
 				{
-					return arma3.GetValue("MAIN").ToString();
+					using (arma3) return arma3.GetValue("MAIN").ToString();
 				}
 				throw new Exception();
 			}

@@ -67,7 +67,12 @@ namespace LauncherCommon.JSON
             Logger.Log<Data>("Starting to get data...");
             try
             {
-                Instance = JsonConvert.DeserializeObject<Data>(GetRemote());
+                string json = GetRemote();
+                // An empty body parses to null, which is as unusable as a broken one.
+                Instance = JsonConvert.DeserializeObject<Data>(json) ?? throw new JsonException("Empty data response");
+                // Cached only once it has parsed, so a broken response leaves the previous good
+                // cache in place.
+                SaveLocal(json);
             }
             catch (Exception e)
             {
@@ -133,9 +138,6 @@ namespace LauncherCommon.JSON
                 { "uid", Settings.Instance.ClientGuid },
                 { "steamid", SteamWorkshop.SteamId.HasValue ? SteamWorkshop.SteamId.ToString() : "not set" }
             });
-            // The raw response is cached before parsing, so an unparsable response overwrites the
-            // previous good cache.
-            SaveLocal(json);
             return json;
         }
 

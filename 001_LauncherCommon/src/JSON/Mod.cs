@@ -456,6 +456,8 @@ namespace LauncherCommon.JSON
                 if (ModStatus == ModStatus.Downloading)
                     return;
 
+                // Set before the task starts, so a second click meets the guard above.
+                ModStatus = ModStatus.Downloading;
                 ProgressStatus = "Progress: 0 files out of 0 files";
                 _cancelDownloadToken = new CancellationTokenSource();
                 // LongRunning keeps the blocking file loop off the shared pool threads; the token
@@ -529,8 +531,6 @@ namespace LauncherCommon.JSON
             };
 
             _download.CompleteEvent += delegate { ModStatus = ModStatus.Installed; };
-            // Set only after the handlers are attached, so the UI shows Downloading only once a
-            // Download object exists.
             ModStatus = ModStatus.Downloading;
 
             try
@@ -540,14 +540,15 @@ namespace LauncherCommon.JSON
             catch (Exception e)
             {
                 LauncherLog.Logger.Log<Mod>(e);
-                Initialise();
+                ErrorStatus = e.Message;
             }
             finally
             {
-                // The state is always worked out again from disk at the end, which replaces
-                // Installed from CompleteEvent or Stopping from Cancel; after an exception this
-                // runs twice.
-                Initialise();
+                // Unless the download failed, the state is worked out again from disk at the end,
+                // which replaces Installed from CompleteEvent or Stopping from Cancel; a failure
+                // keeps its Error so the user sees it.
+                if (!HasError)
+                    Initialise();
             }
         }
 
@@ -556,6 +557,15 @@ namespace LauncherCommon.JSON
         /// </summary>
         private void Cancel()
         {
+            // The client stops fetching a workshop item once it is unsubscribed, which also ends
+            // its progress reports.
+            if (IsSteamMod)
+            {
+                SteamWorkshop.Unsubscribe(Convert.ToUInt64(Workshop));
+                ModStatus = ModStatus.NotInstalled;
+                return;
+            }
+
             // Cancelling the token and stopping the Download are both needed: the token alone does
             // not stop a download already running.
             _cancelDownloadToken?.Cancel();

@@ -200,7 +200,7 @@ namespace LauncherCommon.Launch
                 // "C:\A2;Expansion;@modA".
                 var mods = new List<string> { Arma2, "Expansion" }.Concat(Mods).ToList();
                 parameters.Add("\"-mod=" + string.Join(";", mods) + '"');
-                if (Password != null) parameters.Add("-password=" + Password);
+                if (Password != null) parameters.Add("\"-password=" + Password + '"');
                 if (NoLogs) parameters.Add("-nologs");
                 if (NoPause) parameters.Add("-nopause");
                 if (NoSplash) parameters.Add("-nosplash");

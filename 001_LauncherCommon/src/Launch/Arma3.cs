@@ -106,8 +106,8 @@ namespace LauncherCommon.Launch
                 if (result != MessageDialogResult.Affirmative) return;
                 try
                 {
-                    // Each kill failure is logged and the loop goes on, so the outer catch rarely
-                    // runs and launch continues even if a process survived.
+                    // A kill failure is logged and passed on to the outer catch, which tells the
+                    // user and stops the launch.
                     foreach (Process arma3 in existingArma3)
                     {
                         try
@@ -118,6 +118,7 @@ namespace LauncherCommon.Launch
                         {
                             Logger.Log<Arma3>("Could not kill ARMA 3 process");
                             Logger.Log<Arma3>(ex);
+                            throw;
                         }
                         
                     }
@@ -154,10 +155,9 @@ namespace LauncherCommon.Launch
             // without sleeping.
             do
             {
-                // Looks up the name from the executable present on disk, not the Use64Bit setting,
-                // so under BattlEye with Use64Bit off the process found may not be the one
-                // launched.
-                Process process = Process.GetProcessesByName(Arma3Parameters.Has64BitExe ? "arma3_x64" : "arma3").FirstOrDefault();
+                // Looks up the executable that was launched: under BattlEye the 64-bit one only
+                // when Use64Bit is on.
+                Process process = Process.GetProcessesByName(Arma3Parameters.Has64BitExe && (Settings.Instance.Use64Bit || !Settings.LauncherSettings.UseBe) ? "arma3_x64" : "arma3").FirstOrDefault();
                 if(process != null)
                 {
                     try
@@ -229,7 +229,7 @@ namespace LauncherCommon.Launch
                 if(Mods != null && Mods.Length > 0) mods.AddRange(Mods);
                 // "-mod" is omitted entirely when there are no DLCs or mods.
                 if (mods.Count > 0) parameters.Add("\"-mod=" + string.Join(";", mods) + '"');
-                if (Password != null) parameters.Add("-password=" + Password);
+                if (Password != null) parameters.Add("\"-password=" + Password + '"');
                 if (NoLogs) parameters.Add("-nologs");
                 if (NoPause) parameters.Add("-nopause");
                 if (NoSplash) parameters.Add("-nosplash");

@@ -40,7 +40,7 @@ namespace LauncherCommon.Steam
             {
                 ProcessTasks.ForEach(t =>
                 {
-                    if (t.Status != TaskStatus.Running)
+                    if (t.IsCompleted)
                     {
                         return;
                     }
