@@ -38,6 +38,8 @@ namespace LauncherCommon.Launch
             if (server.Password)
             {
                 string pw = await DialogService.ShowInput("Please enter a password", "Password", Settings.Instance.LastPassword);
+                // A cancelled prompt joins nothing and keeps the remembered password.
+                if (pw == null) return;
                 // The entered value is stored before launch, so a failed launch still remembers
                 // it.
                 Settings.Instance.LastPassword = pw;

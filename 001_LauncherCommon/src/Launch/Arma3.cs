@@ -36,6 +36,8 @@ namespace LauncherCommon.Launch
             if (server.Password)
             {
                 string pw = await DialogService.ShowInput("Please enter a password", "Password", Settings.Instance.LastPassword);
+                // A cancelled prompt joins nothing and keeps the remembered password.
+                if (pw == null) return;
                 Settings.Instance.LastPassword = pw;
                 parameters.Password = pw;
             }
