@@ -205,6 +205,7 @@ namespace LauncherCommon.Core
 			if(appPath == null)
 				return;
 			string registryheader = LauncherSettings.CustomProtocol;
+			string protocolCommand = "\"" + appPath + "\" \"%1\"";
 			RegistryKey customCustomProtocol = Registry.ClassesRoot.OpenSubKey(registryheader);
 
 			// An existing registration is kept only if its command is exactly this executable,
@@ -216,7 +217,7 @@ namespace LauncherCommon.Core
 				using(customCustomProtocol)
 				using(RegistryKey command = customCustomProtocol.OpenSubKey(@"Shell\Open\Command"))
 					cpApp = command?.GetValue("").ToString();
-				if(cpApp != "\"" + appPath + "\" \"%1\"")
+				if(cpApp != protocolCommand)
 				{
 					customCustomProtocol = null;
 					Logger.Log<Settings>("Removing registry, appPath doesnt match: " + appPath + ", " + cpApp);
@@ -238,10 +239,10 @@ namespace LauncherCommon.Core
 			customrp.Close();
 			if(subkey == null)
 				return;
-			// The quoted form must match the comparison above, or the key would be rewritten on
-			// every start.
+			// The same command as the comparison above, or the key would be rewritten on every
+			// start.
 			using(subkey)
-				subkey.SetValue("", "\"" + appPath + "\" \"%1\"");
+				subkey.SetValue("", protocolCommand);
 
 			Logger.Log<Settings>("Writing to registry: " + appPath);
 		}
