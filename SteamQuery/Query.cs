@@ -48,12 +48,12 @@ namespace SteamQuery
             var buf = new byte[PacketSize];
             // ReceiveFrom overwrites this with the sender's address, so a copy is passed by ref
             // rather than the readonly field.
-            EndPoint _revEp = _endPoint;
+            EndPoint remoteEndPoint = _endPoint;
             try
             {
                 // The received byte count is discarded. Bytes past the datagram stay zero, and
                 // those zeros end the parsers' null-terminated string scans.
-                _socket.ReceiveFrom(buf, ref _revEp);
+                _socket.ReceiveFrom(buf, ref remoteEndPoint);
             }
             catch (SocketException e)
             {
@@ -92,8 +92,7 @@ namespace SteamQuery
             //get new buffer for challenge number
             request.RequestType = Request.Type.Players;
             // The first reply is read as a challenge at offsets 5 to 8 whatever its type byte is.
-            var data = new[] { buf[5], buf[6], buf[7], buf[8] };
-            request.Data = data;
+            request.Data = new[] { buf[5], buf[6], buf[7], buf[8] };
             buf = Send(request);
 
             //parse

@@ -104,36 +104,36 @@ namespace SteamQuery
                 throw new ServerInfoException("Not a valid response");
 
             //name, byte() - string would work in this case but i not gonna take chances
-            var sb = new StringBuilder();
+            var name = new StringBuilder();
             // Each byte becomes one char in the 0-255 range, so a multi-byte UTF-8 name comes out
             // as several separate characters.
             while (buf[i] != 0x00)
-                sb.Append((char) buf[i++]);
+                name.Append((char) buf[i++]);
             // Skips the terminating zero so i points at the next field.
             i++;
-            Name = sb.ToString();
+            Name = name.ToString();
 
             //Map, byte() - string wouldnt be the smart idea
-            var sb2 = new StringBuilder();
+            var map = new StringBuilder();
             while (buf[i] != 0x00)
-                sb2.Append((char) buf[i++]);
+                map.Append((char) buf[i++]);
             i++;
-            Map = sb2.ToString();
+            Map = map.ToString();
 
             //Folder, byte() - for the purpose of paring them out, we dont care about
-            var sb3 = new StringBuilder();
+            var folder = new StringBuilder();
             while (buf[i] != 0x00)
-                sb3.Append((char) buf[i++]);
+                folder.Append((char) buf[i++]);
             i++;
 
             //Game, byte() - for the purpose of paring them out, we dont care about
-            var sb4 = new StringBuilder();
+            var game = new StringBuilder();
             while (buf[i] != 0x00)
-                sb4.Append((char) buf[i++]);
+                game.Append((char) buf[i++]);
             i++;
 
             //combine game
-            Game = sb4 + " (" + sb3 + ")";
+            Game = game + " (" + folder + ")";
 
             //AppId, short convert - Int16 convert
             var id = BitConverter.ToInt16(buf, i);
@@ -189,21 +189,21 @@ namespace SteamQuery
                 Vac = true;
 
             //Version, byte()
-            var sb5 = new StringBuilder();
+            var version = new StringBuilder();
             while (buf[i] != 0x00)
-                sb5.Append((char) buf[i++]);
+                version.Append((char) buf[i++]);
             i++;
-            Version = sb5.ToString();
+            Version = version.ToString();
 
             //Extended data flag, each set bit adds its field in this order
-            var edf = buf[i++];
+            var extraDataFlag = buf[i++];
 
-            if ((edf & 0x80) != 0)
+            if ((extraDataFlag & 0x80) != 0)
                 i += 2;//port
-            if ((edf & 0x10) != 0)
+            if ((extraDataFlag & 0x10) != 0)
                 i += 8;// steamid
 
-            if ((edf & 0x40) != 0)
+            if ((extraDataFlag & 0x40) != 0)
             {
                 i += 2;//tv port
                 while (buf[i] != 0x00)
@@ -212,14 +212,14 @@ namespace SteamQuery
             }
 
             //keywords, only there when their flag is set
-            var sb6 = new StringBuilder();
+            var keywords = new StringBuilder();
             // There is no i++ after this loop because nothing else is read.
-            while ((edf & 0x20) != 0 && buf[i] != 0x00)
-                sb6.Append((char) buf[i++]);
+            while ((extraDataFlag & 0x20) != 0 && buf[i] != 0x00)
+                keywords.Append((char) buf[i++]);
 
             // Trailing commas are trimmed, so "a,b," gives ["a","b"]. An empty keyword string
             // gives a single empty tag.
-            Tags = sb6.ToString().TrimEnd(',').Split(',').ToList();
+            Tags = keywords.ToString().TrimEnd(',').Split(',').ToList();
 
             // This matches only a tag exactly equal to "lt".
             if (Tags.Contains("lt"))

@@ -28,32 +28,32 @@ namespace SteamQuery
             }
 
             // The count is a single byte, so at most 255 players are read.
-            var pCount = buf[i++];
+            var playerCount = buf[i++];
 
-            for (var j = 0; j < pCount; j++)
+            for (var j = 0; j < playerCount; j++)
             {
-                var d = new Player { Index = buf[i++] };
+                var player = new Player { Index = buf[i++] };
 
-                var sb = new StringBuilder();
+                var name = new StringBuilder();
                 while (buf[i] != 0x00)
-                    sb.Append((char)buf[i++]);
+                    name.Append((char)buf[i++]);
 
                 i++;
-                d.Name = sb.ToString();
+                player.Name = name.ToString();
 
                 // Kills is built little-endian from four bytes. For example, 0x05 0x01 0x00 0x00
                 // gives 261.
-                d.Kills = (buf[i] & 0xFF);
-                d.Kills = d.Kills | ((buf[i + 1] & 0xFF) << 8);
-                d.Kills = d.Kills | ((buf[i + 2] & 0xFF) << 16);
-                d.Kills = d.Kills | ((buf[i + 3] & 0xFF) << 24);
+                player.Kills = (buf[i] & 0xFF);
+                player.Kills = player.Kills | ((buf[i + 1] & 0xFF) << 8);
+                player.Kills = player.Kills | ((buf[i + 2] & 0xFF) << 16);
+                player.Kills = player.Kills | ((buf[i + 3] & 0xFF) << 24);
 
                 i += 4;
-                d.Time = BitConverter.ToSingle(buf, i);
+                player.Time = BitConverter.ToSingle(buf, i);
 
                 i += 4;
 
-                Players.Add(d);
+                Players.Add(player);
             }
         }
     }
