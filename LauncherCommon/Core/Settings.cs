@@ -204,39 +204,39 @@ namespace LauncherCommon.Core
 			string appPath = Assembly.GetEntryAssembly().Location;
 			if(appPath == null)
 				return;
-			string registryheader = LauncherSettings.CustomProtocol;
+			string protocolName = LauncherSettings.CustomProtocol;
 			string protocolCommand = "\"" + appPath + "\" \"%1\"";
-			RegistryKey customCustomProtocol = Registry.ClassesRoot.OpenSubKey(registryheader);
+			RegistryKey existingProtocol = Registry.ClassesRoot.OpenSubKey(protocolName);
 
 			// An existing registration is kept only if its command is exactly this executable,
 			// quoted, plus " \"%1\""; a different path (for example after moving the launcher)
 			// causes it to be rewritten.
-			if(customCustomProtocol != null)
+			if(existingProtocol != null)
 			{
-				string cpApp;
-				using(customCustomProtocol)
-				using(RegistryKey command = customCustomProtocol.OpenSubKey(@"Shell\Open\Command"))
-					cpApp = command?.GetValue("").ToString();
-				if(cpApp != protocolCommand)
+				string existingCommand;
+				using(existingProtocol)
+				using(RegistryKey command = existingProtocol.OpenSubKey(@"Shell\Open\Command"))
+					existingCommand = command?.GetValue("").ToString();
+				if(existingCommand != protocolCommand)
 				{
-					customCustomProtocol = null;
-					Logger.Log<Settings>("Removing registry, appPath doesnt match: " + appPath + ", " + cpApp);
+					existingProtocol = null;
+					Logger.Log<Settings>("Removing registry, appPath doesnt match: " + appPath + ", " + existingCommand);
 				}
 			}
 
-			if(customCustomProtocol != null)
+			if(existingProtocol != null)
 				return;
 
-			RegistryKey customrp = Registry.ClassesRoot.CreateSubKey(registryheader);
-			if(customrp == null)
+			RegistryKey protocolKey = Registry.ClassesRoot.CreateSubKey(protocolName);
+			if(protocolKey == null)
 				return;
-			customrp.SetValue(string.Empty, "URL: Launcher Protcol");
-			customrp.SetValue("URL Protocol", string.Empty);
-			using(RegistryKey icon = customrp.CreateSubKey("DefaultIcon"))
+			protocolKey.SetValue(string.Empty, "URL: Launcher Protcol");
+			protocolKey.SetValue("URL Protocol", string.Empty);
+			using(RegistryKey icon = protocolKey.CreateSubKey("DefaultIcon"))
 				icon?.SetValue("", appPath);
 
-			RegistryKey subkey = customrp.CreateSubKey(@"Shell\Open\Command");
-			customrp.Close();
+			RegistryKey subkey = protocolKey.CreateSubKey(@"Shell\Open\Command");
+			protocolKey.Close();
 			if(subkey == null)
 				return;
 			// The same command as the comparison above, or the key would be rewritten on every
@@ -424,16 +424,16 @@ namespace LauncherCommon.Core
 		public Favourites Favourites { get; }
 		public History History { get; }
 
-		private string _lastpassword = "";
+		private string _lastPassword = "";
 		public string LastPassword
 		{
-			get { return _lastpassword; }
+			get { return _lastPassword; }
 			set
 			{
-				_lastpassword = value;
+				_lastPassword = value;
 				// Setters without OnPropertyChanged update the ini in memory only; bindings are
 				// not notified and nothing is written to disk until Save.
-				_iniFile.SetSetting("General", "LastPassword", _lastpassword);
+				_iniFile.SetSetting("General", "LastPassword", _lastPassword);
 			}
 		}
 
@@ -928,7 +928,7 @@ namespace LauncherCommon.Core
 
 		#endregion
 
-		#region Inf file
+		#region Ini file
 
 		/// <summary>
 		/// Writes the initial defaults for a new file. Arma 2-only installs get no Use64Bit key,

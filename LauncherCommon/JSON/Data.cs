@@ -98,8 +98,8 @@ namespace LauncherCommon.JSON
 
             // Sort keys are applied in order: sponsor, then favourite, then player count, all
             // descending.
-            var politeSortProperties = new [] { "Sponsor", "Favourite", "Players" };
-            foreach (var sortProperty in politeSortProperties)
+            var sortProperties = new [] { "Sponsor", "Favourite", "Players" };
+            foreach (var sortProperty in sortProperties)
             {
                 // Adds to the default view each call, so calling GetData twice duplicates the sort
                 // keys.
@@ -109,9 +109,9 @@ namespace LauncherCommon.JSON
 
         internal static void CheckVersion()
         {
-            System.Reflection.Assembly a = System.Reflection.Assembly.GetEntryAssembly();
+            System.Reflection.Assembly entryAssembly = System.Reflection.Assembly.GetEntryAssembly();
             string local = Settings.Instance.Version;
-            Logger.Log<Data>("Version check: " + a.Location + " - " + local + " - " + Update.Version);
+            Logger.Log<Data>("Version check: " + entryAssembly.Location + " - " + local + " - " + Update.Version);
             // Any difference in version string, not just a newer one, starts the updater.
             if (local == Update.Version) return;
 
@@ -134,11 +134,10 @@ namespace LauncherCommon.JSON
 
         private static string GetRemote()
         {
-            string json = Post(DataUrl, new Dictionary<string, string>(){
+            return Post(DataUrl, new Dictionary<string, string>(){
                 { "uid", Settings.Instance.ClientGuid },
                 { "steamid", SteamWorkshop.SteamId.HasValue ? SteamWorkshop.SteamId.ToString() : "not set" }
             });
-            return json;
         }
 
         private static string GetLocal()

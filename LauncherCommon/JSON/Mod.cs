@@ -311,7 +311,7 @@ namespace LauncherCommon.JSON
                 }
 
                 // The hash file sits inside the mod folder and is named after Hash.
-                var testPath = Path.Combine(path, Hash);
+                var hashFilePath = Path.Combine(path, Hash);
                 LauncherLog.Logger.Log<Mod>("Checking mod " + Name);
 
                 if (!Directory.Exists(path))
@@ -333,7 +333,7 @@ namespace LauncherCommon.JSON
                     LauncherLog.Logger.Log<Mod>(e);
 
                     // Mod has a "verified" hash file, progress has been made
-                    if (File.Exists(testPath))
+                    if (File.Exists(hashFilePath))
                     {
                         ModStatus = ModStatus.Installed;
                     } // Mod has no "verified" hash file, but the folder has been created

@@ -32,7 +32,7 @@ namespace LauncherCommon.Launch
                 Connect = server.Ip,
                 Port = server.Gameport,
                 Mods = paths,
-                DayZMod = server.GetMods().Select(m => m.Id).SequenceEqual(new int[] { 14 }) && Settings.Instance.LaunchDayZModAsSteamApp
+                DayZMod = server.GetMods().Select(m => m.Id).SequenceEqual(new[] { Mod.DayZModId }) && Settings.Instance.LaunchDayZModAsSteamApp
             };
 
             if (server.Password)
@@ -67,13 +67,13 @@ namespace LauncherCommon.Launch
         private static async Task<string[]> GetModPaths(IEnumerable<Mod> mods)
         {
             List<string> paths = new List<string>();
-            List<Mod> Needtoupdate = new List<Mod>();
+            List<Mod> needToUpdate = new List<Mod>();
             foreach (Mod mod in mods)
             {
                 try
                 {
-                    // Mod 14 is exempt from the update warning, though its path is still added.
-                    if (mod.ModStatus != ModStatus.Installed && mod.Id != 14) Needtoupdate.Add(mod);
+                    // The DayZ mod is exempt from the update warning, though its path is still added.
+                    if (mod.ModStatus != ModStatus.Installed && mod.Id != Mod.DayZModId) needToUpdate.Add(mod);
                     paths.Add(mod.GetModPath());
                 }
                 catch (SteamWorkshopException)
@@ -83,9 +83,9 @@ namespace LauncherCommon.Launch
                 }
             }
 
-            if (Needtoupdate.Count > 0)
+            if (needToUpdate.Count > 0)
             {
-                string names = string.Join("\n", Needtoupdate.Select(mod => mod.Name));
+                string names = string.Join("\n", needToUpdate.Select(mod => mod.Name));
                 var result = await DialogService.ShowMessage("The following mods may need validating/updating:\n" + names + "\n\nDo you still want to join the server?", "Mod Update", MessageDialogStyle.AffirmativeAndNegative);
                 if (result == MessageDialogResult.Negative) return null;
             }

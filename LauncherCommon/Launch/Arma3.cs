@@ -62,12 +62,12 @@ namespace LauncherCommon.Launch
         private static async Task<string[]> GetModPaths(IEnumerable<Mod> mods)
         {
             List<string> paths = new List<string>();
-            List<Mod> Needtoupdate = new List<Mod>();
+            List<Mod> needToUpdate = new List<Mod>();
             foreach (Mod mod in mods)
             {
                 try
                 {
-                    if (mod.ModStatus != ModStatus.Installed) Needtoupdate.Add(mod);
+                    if (mod.ModStatus != ModStatus.Installed) needToUpdate.Add(mod);
                     paths.Add(mod.GetModPath());
                 }
                 catch (SteamWorkshopException)
@@ -77,9 +77,9 @@ namespace LauncherCommon.Launch
                 }
             }
 
-            if (Needtoupdate.Count > 0)
+            if (needToUpdate.Count > 0)
             {
-                string names = string.Join("\n", Needtoupdate.Select(mod => mod.Name));
+                string names = string.Join("\n", needToUpdate.Select(mod => mod.Name));
                 var result = await DialogService.ShowMessage("The following mods may need validating/updating:\n" + names + "\n\nDo you still want to join the server?", "Mod Update", MessageDialogStyle.AffirmativeAndNegative);
                 if (result == MessageDialogResult.Negative) return null;
             }
@@ -151,7 +151,7 @@ namespace LauncherCommon.Launch
             // The priority loop below blocks the calling thread for about five seconds.
             if (!Settings.Instance.HigherProcessPriority) return;
 
-            DateTime dt = DateTime.Now;
+            DateTime started = DateTime.Now;
             // Over five seconds the process is looked up repeatedly and set to High each time it
             // is found, which also catches the game once it appears; when not found it polls
             // without sleeping.
@@ -170,7 +170,7 @@ namespace LauncherCommon.Launch
 
                     System.Threading.Thread.Sleep(250);
                 }
-            } while (DateTime.Now - dt < TimeSpan.FromSeconds(5));
+            } while (DateTime.Now - started < TimeSpan.FromSeconds(5));
         }
     }
 

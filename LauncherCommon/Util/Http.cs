@@ -37,10 +37,10 @@ namespace LauncherCommon.Util
             var content = new FormUrlEncodedContent(values);
             using (var client = new HttpClient())
             {
-                var async = client.PostAsync(url, content);
+                var postTask = client.PostAsync(url, content);
                 try
                 {
-                    async.Wait();
+                    postTask.Wait();
                 }
                 catch (Exception e)
                 {
@@ -50,12 +50,12 @@ namespace LauncherCommon.Util
                     throw;
                 }
 
-                if (async.IsFaulted && async.Exception != null)
+                if (postTask.IsFaulted && postTask.Exception != null)
                 {
-                    throw async.Exception;
+                    throw postTask.Exception;
                 }
 
-                var response = async.Result;
+                var response = postTask.Result;
 
                 // Only 401 becomes a dedicated exception. Any other status, including error codes,
                 // still returns the body text.
